@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Camera_Controller : MonoBehaviour
+{
+    public bool Gameplay_Mode = true;
+
+    public void ReturnMode()
+    {
+        Gameplay_Mode = true;
+    }
+}
