@@ -808,6 +808,9 @@ public class Game_Controller : MonoBehaviour
         GameUI_Texts[3].GetComponent<Animator>().enabled = false;
         GC_Anim.SetActive(false);
         Time.timeScale = 1;
+        GO_Chk = false;
+        Time_Chk = false;
+        Lock_Chk = false;
         if (TotalTime <= 100)
         {
             TotalTime = 100;

@@ -133,6 +133,10 @@ public class GameTests
         Engine.Run(2.1f);
         Assert.True(gc.Lvl_Failed.activeSelf);
         Assert.Null(GameObject.Find("Lock"));
+        gc.Vid_Continue_Btn();
+        gc.Continue();
+        Engine.Run(103.5f);
+        Assert.True(gc.Lvl_Failed.activeSelf);
     }
 
     [Fact]
