@@ -92,6 +92,11 @@ namespace UnityEngine
                 g.transform.children.ForEach(t => Destroy(t.gameObject));
             }
         }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return Engine.Scene.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).FirstOrDefault();
+        }
     }
 
     public sealed class GameObject : Object

@@ -206,6 +206,7 @@ public class GameTests
     public void A_completed_level_shows_its_panel_unlocks_the_next_and_pauses()
     {
         Game_Controller gc = Play("Level=4");
+        GameController placed = new GameObject("GameController").AddComponent<GameController>();
         Engine.Run(9.9f);
         gc.Level_Complete();
         Assert.True(gc.GC_Anim.activeSelf);
@@ -215,6 +216,7 @@ public class GameTests
         Assert.Equal("11 Secs", gc.T.text);
         Assert.InRange(int.Parse(gc.Acc.text.TrimEnd('%')), 70, 89);
         Assert.Equal(5, PlayerPrefs.GetInt("UnlockedLevel"));
+        Assert.Same(placed, Singleton<GameController>.Instance);
         Assert.Equal(0, Time.timeScale);
 
         Play("Level=2", "UnlockedLevel=9").Level_Complete();
