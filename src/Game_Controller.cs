@@ -125,7 +125,7 @@ public class Game_Controller : MonoBehaviour
         for (int i = 0; i <= Levels[LevelNo].EnemyPostions.Length - 1; i++)
         {
             GameObject e;
-            e = Instantiate(Enemy, Levels[LevelNo].EnemyPostions[i].transform.position, Quaternion.identity) as GameObject;
+            e = Instantiate(Enemy, Levels[LevelNo].EnemyPostions[i].transform.position, Quaternion.identity);
             e.transform.rotation = Levels[LevelNo].EnemyPostions[i].transform.rotation;
             e.GetComponent<Enemy_Behaviour>().Enemy_E.SetActive(true);
             F_N = Random.Range(0, 4);
