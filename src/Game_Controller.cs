@@ -33,10 +33,10 @@ public class Game_Controller : MonoBehaviour
     public GameObject Continue_Panel, JoyPad, Locator, Stealth_Btn, Gadget, glasses;
     public AudioClip GamePlayMusic, Alarm;
     public Texture[] EnemyFace;
-    private int F_N;
+    private int Face_No;
     public int Menu_Num;
     private bool Level_completeCheck;
-    private int MT;
+    private int ContinuePanel_CloseCount;
     [System.Serializable]
     public class Level_Design
     {
@@ -128,11 +128,11 @@ public class Game_Controller : MonoBehaviour
             e = Instantiate(Enemy, Levels[LevelNo].EnemyPostions[i].transform.position, Quaternion.identity);
             e.transform.rotation = Levels[LevelNo].EnemyPostions[i].transform.rotation;
             e.GetComponent<Enemy_Behaviour>().Enemy_E.SetActive(true);
-            F_N = Random.Range(0, 4);
+            Face_No = Random.Range(0, 4);
 
-            e.transform.GetChild(0).gameObject.GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture = EnemyFace[F_N];
-            e.transform.GetChild(7).gameObject.GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture = EnemyFace[F_N];
-            e.transform.GetChild(8).gameObject.GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture = EnemyFace[F_N];
+            e.transform.GetChild(0).gameObject.GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture = EnemyFace[Face_No];
+            e.transform.GetChild(7).gameObject.GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture = EnemyFace[Face_No];
+            e.transform.GetChild(8).gameObject.GetComponent<SkinnedMeshRenderer>().materials[0].mainTexture = EnemyFace[Face_No];
 
             if (Random.Range(0, 2) == 0)
             {
@@ -884,7 +884,7 @@ public class Game_Controller : MonoBehaviour
         JoyPad.SetActive(true);
         if (PlayerPrefs.GetString("remove_ads", "0") == "0")
         {
-            switch (MT)
+            switch (ContinuePanel_CloseCount)
             {
                 case 0:
                     break;
@@ -909,7 +909,7 @@ public class Game_Controller : MonoBehaviour
             }
 
         }
-        MT++;
+        ContinuePanel_CloseCount++;
         Active_EnemiesOnLock();
         Gameplay_Panel.SetActive(true);
         Continue_Panel.SetActive(false);
